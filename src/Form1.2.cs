@@ -278,6 +278,11 @@ namespace SimpleSerial
             tabControl1.TabPages.Insert(1, tabPage1);
             tabControl1.TabPages.Insert(2, tabPage2);
             tabControl1.TabPages.Insert(3, tabPage6);
+            // The error log page is added once; Form1_ReLoad leaves it in place.
+            if (!tabControl1.TabPages.Contains(tabPage3))
+            {
+                tabControl1.TabPages.Add(tabPage3);
+            }
             Download_data();
         }
 
@@ -1564,6 +1569,85 @@ namespace SimpleSerial
             else
             {
                 unitData.mrp_wkd = "-";
+            }
+        }
+
+        /// <summary>
+        /// Asks the device for each licence option. A licensed option whose page is not shown yet
+        /// gets its page added.
+        /// </summary>
+        private void CheckAllOptions()
+        {
+            ProbeLicense = CheckOption("probeoption", licenceKeyInfoTxt);
+            MeasLicense = CheckOption("measoption", MeasLicenceKeyInfoTxt);
+            ExtZLicense = CheckOption("extzoption", ExtZLicenceKeyInfoTxt);
+            NISTLicense = CheckOption("nistoption", NISTLicenceKeyInfoTxt);
+            LoggingLicense = CheckOption("loggingoption", LoggingLicenceKeyInfoTxt);
+            GraphLicense = CheckOption("graphoption", GraphLicenceKeyInfoTxt);
+            DINLicense = CheckOption("dinoption", DINLicenceKeyInfoTxt);
+            CurrentLicense = CheckOption("currentoption", CurrentLicenceKeyInfoTxt);
+
+            ShowOptionPage(MeasLicense, ref MeasLicenseActivated, tabPage4);
+            ShowOptionPage(ProbeLicense, ref ProbeLicenseActivated, tabPage5);
+            ShowOptionPage(ExtZLicense, ref ExtZLicenseActivated, tabPage8);
+            ShowOptionPage(GraphLicense, ref GraphLicenseActivated, tabPage9);
+        }
+
+        private bool CheckOption(string option, Label infoTxt)
+        {
+            bool license = SendCmd("pg " + option).Contains("ENABLE");
+            infoTxt.Text = license ? "Option activated." : "Option not activated.";
+            return license;
+        }
+
+        private void ShowOptionPage(bool license, ref bool activated, TabPage page)
+        {
+            if (license && !activated)
+            {
+                tabControl1.TabPages.Add(page);
+                activated = true;
+            }
+        }
+
+        private void getOutputImpedance()
+        {
+            ActImpedance = SendCmd("pg impedance").ToLower().Contains("high") ? IMP_HIGH : IMP_LOW;
+            SetImpedanceHigh.BackColor = ActImpedance == IMP_HIGH ? Color.SpringGreen : SystemColors.Control;
+            SetImpedanceLow.BackColor = ActImpedance == IMP_LOW ? Color.SpringGreen : SystemColors.Control;
+        }
+
+        /// <summary>
+        /// Reads the measurement stored on the device into unitData and the measurement page.
+        /// </summary>
+        private void getMeasData_helper()
+        {
+            unitData.meas_value = SendCmd("pg measvalue");
+            unitData.sensorType = SendCmd("pg sensortype");
+            unitData.cal1 = SendCmd("pg cal1");
+            unitData.cal2 = SendCmd("pg cal2");
+            unitData.cal1_meas = SendCmd("pg cal1meas");
+            unitData.cal2_meas = SendCmd("pg cal2meas");
+            unitData.Temperatur = SendCmd("pg meastemp");
+            unitData.gradient = SendCmd("pg gradient");
+            unitData.offset = SendCmd("pg offset");
+            unitData.sensorquality = SendCmd("pg quality");
+
+            MeasA_value.Text = unitData.meas_value;
+            MeasA_CAL1.Text = unitData.cal1;
+            MeasA_CAL2.Text = unitData.cal2;
+            MeasA_Temp.Text = unitData.Temperatur;
+            MeasA_Gradient.Text = unitData.gradient;
+            MeasA_Offset.Text = unitData.offset;
+            sensorQualityInfo.Text = unitData.sensorquality;
+            getMeasDataFlag = true;
+        }
+
+        private void checkDeviceStartupMode()
+        {
+            int mode;
+            if (int.TryParse(SendCmd("pg mode"), out mode))
+            {
+                DisplayActiveDeviceMode(mode);
             }
         }
 

@@ -300,8 +300,8 @@ namespace SimpleSerial
                 PdfPage page = MRPprotokoll.AddPage();
 
                 XGraphics gfx = XGraphics.FromPdfPage(page);
-                XFont fontTitle = new XFont("Calibri", 28, XFontStyle.Regular);
-                XFont font = new XFont("Calibri", 15, XFontStyle.Regular);
+                XFont fontTitle = new XFont("Calibri", 28, XFontStyleEx.Regular);
+                XFont font = new XFont("Calibri", 15, XFontStyleEx.Regular);
                 XImage image = XImage.FromFile(Directory.GetCurrentDirectory() + "\\Resources\\CMTLABlogo.jpg");
                 // This converts the image width from pixels to points (72 per inch) and centres it
                 // in a 250-point band. The 350 offset moves it to the right edge.
@@ -440,8 +440,8 @@ namespace SimpleSerial
                 PdfPage page = MRPprotokoll.AddPage();
 
                 XGraphics gfx = XGraphics.FromPdfPage(page);
-                XFont fontTitle = new XFont("Calibri", 24, XFontStyle.Regular);
-                XFont font = new XFont("Calibri", 15, XFontStyle.Regular);
+                XFont fontTitle = new XFont("Calibri", 24, XFontStyleEx.Regular);
+                XFont font = new XFont("Calibri", 15, XFontStyleEx.Regular);
                 XImage image = XImage.FromFile(Directory.GetCurrentDirectory() + "\\Resources\\CMTLABlogo.jpg");
                 double x = (250 - image.PixelWidth * 72 / image.HorizontalResolution) / 2;
                 gfx.DrawImage(image, x + 350, 50);
@@ -529,6 +529,52 @@ namespace SimpleSerial
         }
         #endregion
 
+        #region Timer Task
+
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            if (UnitConnected && !StopTimerTask)
+            {
+                getInVolt();
+                mB_involtage.Text = meas_value.ToString();
+                if (enableChart)
+                {
+                    UpdateMeasChart();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Stops the periodic requests; returns true once none of them is running any more.
+        /// </summary>
+        private bool stopTimerTask()
+        {
+            StopTimerTask = true;
+            timer1.Stop();
+            return !getInVolt_running;
+        }
+
+        private void startTimerTask()
+        {
+            StopTimerTask = false;
+            timer1.Start();
+        }
+
+        /// <summary>
+        /// Reads the input voltage in mV into meas_value; a reply that is not a number leaves it.
+        /// </summary>
+        private void getInVolt()
+        {
+            int value;
+            getInVolt_running = true;
+            if (int.TryParse(SendCmd("pg involtage"), out value))
+            {
+                meas_value = value;
+            }
+            getInVolt_running = false;
+        }
+        #endregion
+
         #region Cable Analyzer
 
         private void InitCableAnalyzer()
@@ -549,6 +595,18 @@ namespace SimpleSerial
             // the reading is taken.
             Delay(1000);
             getInVolt();//damit das Eingangssignal auch wirklich gelesen wird!!
+        }
+
+        private void CheckNoiseHighImpPollValue()
+        {
+            CheckNoiseHighImp();
+            getInVolt();
+        }
+
+        private void CheckNoiseLowImpPollValue()
+        {
+            CheckNoiseLowImp();
+            getInVolt();
         }
 
         private void CheckNoiseLowImp()

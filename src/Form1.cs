@@ -43,6 +43,15 @@ namespace SimpleSerial
             public string serial;
             public string sw_version;
             public string comment;
+            public string tb_ph_intervall;
+            public string tb_ph_stepintervall;
+            public string phTemp;
+            public string tb_orp_intervall;
+            public string tb_orp_stepintervall;
+            public string btpin;
+            public string btname;
+            public string btmac;
+            public string tb_aso;
         };
 
         private Unit_info unitData;
@@ -700,6 +709,26 @@ namespace SimpleSerial
             unitData.sensorquality = "-";
             unitData.mrp_wkd = "-";
             unitData.comment = "-";
+        }
+
+        /// <summary>
+        /// Marks the box of the active device mode; Mode_NONE marks none.
+        /// </summary>
+        private void DisplayActiveDeviceMode(int mode)
+        {
+            DeviceMode = mode;
+            mB_BasicFct.BackColor = mode == Mode_BasicFct ? Color.SpringGreen : SystemColors.Window;
+            mB_Simulate.BackColor = mode == Mode_Simulate ? Color.SpringGreen : SystemColors.Window;
+            mB_Measurement.BackColor = mode == Mode_Measurement ? Color.SpringGreen : SystemColors.Window;
+            mB_SensorCheck.BackColor = mode == Mode_SensorCheck ? Color.SpringGreen : SystemColors.Window;
+        }
+
+        private void disableSensorMode()
+        {
+            selectPHSensorCheckButton = false;
+            selectORPSensorCheckButton = false;
+            selectCheck_PH.BackColor = SystemColors.Control;
+            selectCheck_ORP.BackColor = SystemColors.Control;
         }
 
         private void b_scan_Click(object sender, EventArgs e)
