@@ -271,15 +271,15 @@ namespace SimpleSerial
 
             Place(gbConfig, this, 10, 30, 300, 95, "Connection");
 
-            Place(label2, gbConfig, 10, 25, 45, 20, "Port:");
-            Place(cbPort, gbConfig, 60, 22, 150, 21, "");
-            Place(b_scan, gbConfig, 220, 20, 70, 25, "scan");
+            Place(label2, gbConfig, 10, 17, 280, 18, "Port:");
+            Place(cbPort, gbConfig, 10, 37, 200, 21, "");
+            Place(b_scan, gbConfig, 220, 35, 70, 25, "scan");
             b_scan.Click += new System.EventHandler(b_scan_Click);
-            Place(ComConnect, gbConfig, 60, 55, 80, 25, "connect");
+            Place(ComConnect, gbConfig, 10, 64, 90, 25, "connect");
             ComConnect.Click += new System.EventHandler(ComConnect_Click);
-            Place(autoDetect, gbConfig, 150, 55, 90, 25, "auto detect");
+            Place(autoDetect, gbConfig, 110, 64, 90, 25, "auto detect");
             autoDetect.Click += new System.EventHandler(AutoDetect_Click);
-            Place(unlock_com_port, gbConfig, 60, 55, 80, 25, "unlock");
+            Place(unlock_com_port, gbConfig, 10, 64, 90, 25, "unlock");
             unlock_com_port.Visible = false;
             unlock_com_port.Click += new System.EventHandler(Unlock_com_port_Click_1);
 
@@ -297,7 +297,7 @@ namespace SimpleSerial
             Place(label3, groupBox1, 170, 20, 60, 20, "Firmware:");
             Place(swversion, groupBox1, 235, 18, 85, 20, "");
             swversion.ReadOnly = true;
-            Place(label66, groupBox1, 10, 50, 60, 20, "Factory cal.:");
+            Place(label66, groupBox1, 10, 50, 60, 20, "Calibrated:");
             Place(wkd, groupBox1, 75, 48, 90, 20, "");
             wkd.ReadOnly = true;
             Place(label49, groupBox1, 170, 50, 60, 20, "Battery:");
