@@ -1,0 +1,143 @@
+// Test helper: a fresh cable (socat pty pair) with the device stand-in on its far end and a silent
+// one, the window shown as Program shows it, clicks on its controls, and an answer to each dialog.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceStandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SimpleSerial.Tests
+{
+    public sealed class Rig : IDisposable
+    {
+        public const string DevicePort = "/dev/ttyUSB7";
+        public const string SilentPort = "/dev/ttyUSB8";
+        public static readonly string Opened = Path.Combine(Path.GetTempPath(), "simpleserial-opened.txt");
+
+        public readonly SimulatorDevice Device = new SimulatorDevice("device.txt");
+        public readonly Form1 Form;
+        /// <summary>The answers for the next dialogs: a DialogResult, or an Action on the dialog.</summary>
+        public readonly Queue<object> Answers = new Queue<object>();
+        /// <summary>The texts of the dialogs answered so far.</summary>
+        public readonly List<string> Shown = new List<string>();
+
+        private readonly List<Process> cables = new List<Process>();
+        private readonly System.Windows.Forms.Timer answerTimer = new System.Windows.Forms.Timer();
+
+        static Rig()
+        {
+            PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
+            // xdg-open is replaced by a script that notes what it was handed.
+            string bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "simpleserial-bin")).FullName;
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + Opened + "\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+        }
+
+        public Rig()
+        {
+            File.Delete(Opened);
+            string end = Cable(DevicePort);
+            new Thread(() => { try { Device.Run(end); } catch (IOException) { } }) { IsBackground = true }.Start();
+            Cable(SilentPort);
+            Form = new Form1();
+            answerTimer.Interval = 50;
+            answerTimer.Tick += AnswerDialogs;
+            answerTimer.Start();
+            Form.Show();
+            Application.DoEvents();
+        }
+
+        public T Get<T>(string field)
+        {
+            return (T)typeof(Form1).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+        }
+
+        public object Call(string method, params object[] args)
+        {
+            return typeof(Form1).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, args);
+        }
+
+        /// <summary>Clicks a button as a user does, on its page.</summary>
+        public void Click(string button)
+        {
+            Control control = Get<Control>(button);
+            for (Control parent = control.Parent; parent != null; parent = parent.Parent)
+            {
+                if (parent is TabPage && parent.Parent is TabControl)
+                    ((TabControl)parent.Parent).SelectedTab = (TabPage)parent;
+            }
+            Application.DoEvents();
+            ((Button)control).PerformClick();
+            Application.DoEvents();
+        }
+
+        public void Connect()
+        {
+            Get<ComboBox>("cbPort").Text = DevicePort;
+            Click("ComConnect");
+            Assert.Equal("Port locked to: " + DevicePort, Get<Label>("label2").Text);
+        }
+
+        public List<string> Pages()
+        {
+            return Get<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(p => p.Name).ToList();
+        }
+
+        public string Text(string box)
+        {
+            return Get<Control>(box).Text;
+        }
+
+        /// <summary>Keeps the window's timer events flowing for a while.</summary>
+        public void Wait(int ms)
+        {
+            for (Stopwatch watch = Stopwatch.StartNew(); watch.ElapsedMilliseconds < ms; Thread.Sleep(10))
+                Application.DoEvents();
+        }
+
+        private string Cable(string port)
+        {
+            string end = Path.Combine(Path.GetTempPath(), "end-" + Path.GetFileName(port));
+            File.Delete(end);
+            cables.Add(Process.Start("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + end));
+            while (!File.Exists(end) || !File.Exists(port))
+                Thread.Sleep(20);
+            return end;
+        }
+
+        private void AnswerDialogs(object sender, EventArgs e)
+        {
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+            {
+                FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                Shown.Add(text != null ? (string)text.GetValue(dialog) : dialog.Text);
+                object answer = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.OK;
+                if (answer is Action<Form>)
+                    ((Action<Form>)answer)(dialog);
+                else
+                    dialog.DialogResult = (DialogResult)answer;
+            }
+        }
+
+        public void Dispose()
+        {
+            answerTimer.Dispose();
+            Form.Close();
+            Form.Dispose();
+            foreach (Process cable in cables)
+            {
+                cable.Kill();
+                cable.WaitForExit();
+            }
+            Application.DoEvents();
+        }
+    }
+}
