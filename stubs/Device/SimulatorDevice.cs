@@ -91,7 +91,7 @@ namespace DeviceStandIn
         }
 
         /// <summary>The whole answer to one command line: its echo, then the reply lines.</summary>
-        private string Answer(string command)
+        protected virtual string Answer(string command)
         {
             lock (table)
             {

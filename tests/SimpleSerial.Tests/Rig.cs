@@ -21,7 +21,7 @@ namespace SimpleSerial.Tests
         public const string SilentPort = "/dev/ttyUSB8";
         public static readonly string Opened = Path.Combine(Path.GetTempPath(), "simpleserial-opened.txt");
 
-        public readonly SimulatorDevice Device = new SimulatorDevice("device.txt");
+        public readonly TestDevice Device = new TestDevice();
         public readonly Form1 Form;
         /// <summary>The answers for the next dialogs: a DialogResult, or an Action on the dialog.</summary>
         public readonly Queue<object> Answers = new Queue<object>();
@@ -41,11 +41,14 @@ namespace SimpleSerial.Tests
             Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
         }
 
-        public Rig()
+        public Rig(bool device = true)
         {
             File.Delete(Opened);
-            string end = Cable(DevicePort);
-            new Thread(() => { try { Device.Run(end); } catch (IOException) { } }) { IsBackground = true }.Start();
+            if (device)
+            {
+                string end = Cable(DevicePort);
+                new Thread(() => { try { Device.Run(end); } catch (IOException) { } }) { IsBackground = true }.Start();
+            }
             Cable(SilentPort);
             Form = new Form1();
             answerTimer.Interval = 50;
@@ -60,9 +63,16 @@ namespace SimpleSerial.Tests
             return (T)typeof(Form1).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
         }
 
+        /// <summary>A field of the downloaded unit data.</summary>
+        public string Unit(string field)
+        {
+            object unitData = Get<object>("unitData");
+            return (string)unitData.GetType().GetField(field).GetValue(unitData);
+        }
+
         public object Call(string method, params object[] args)
         {
-            return typeof(Form1).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, args);
+            return typeof(Form1).GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, args);
         }
 
         /// <summary>Clicks a button as a user does, on its page.</summary>
@@ -86,9 +96,12 @@ namespace SimpleSerial.Tests
             Assert.Equal("Port locked to: " + DevicePort, Get<Label>("label2").Text);
         }
 
+        /// <summary>The field names of the pages shown.</summary>
         public List<string> Pages()
         {
-            return Get<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(p => p.Name).ToList();
+            FieldInfo[] fields = typeof(Form1).GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
+            return Get<TabControl>("tabControl1").TabPages.Cast<TabPage>()
+                .Select(page => fields.First(f => f.GetValue(Form) == page).Name).ToList();
         }
 
         public string Text(string box)
@@ -130,14 +143,40 @@ namespace SimpleSerial.Tests
         public void Dispose()
         {
             answerTimer.Dispose();
-            Form.Close();
+            if (!Form.IsDisposed)
+                Form.Close();
             Form.Dispose();
             foreach (Process cable in cables)
             {
-                cable.Kill();
+                Process.Start("kill", cable.Id.ToString()).WaitForExit();
                 cable.WaitForExit();
             }
             Application.DoEvents();
+        }
+    }
+
+    /// <summary>The device stand-in, with answers a test scripts for some commands.</summary>
+    public class TestDevice : SimulatorDevice
+    {
+        /// <summary>The answer to a command, or null for the stand-in's own.</summary>
+        public Func<string, string> Script = command => null;
+        public readonly List<string> Commands = new List<string>();
+
+        public TestDevice() : base("device.txt")
+        {
+        }
+
+        protected override string Answer(string command)
+        {
+            lock (Commands)
+                Commands.Add(command);
+            return Script(command) ?? base.Answer(command);
+        }
+
+        public int Count(string command)
+        {
+            lock (Commands)
+                return Commands.Count(c => c == command);
         }
     }
 }
