@@ -12,7 +12,7 @@ namespace SimpleSerial
             Label labelInfo = new Label();
             labelInfo.Location = new System.Drawing.Point(20, 20);
             labelInfo.Size = new System.Drawing.Size(260, 40);
-            labelInfo.Text = Application.ProductName + System.Environment.NewLine + "version: " + Application.ProductVersion;
+            labelInfo.Text = Application.ProductName + System.Environment.NewLine + "version: " + typeof(FormInfo).Assembly.GetName().Version.ToString(2);
             Button buttonOK = new Button();
             buttonOK.Location = new System.Drawing.Point(105, 70);
             buttonOK.Text = "OK";

@@ -116,6 +116,43 @@ namespace SimpleSerial.Tests
                 Application.DoEvents();
         }
 
+        /// <summary>An answer for the sensor serial dialog: fills both boxes and presses OK.</summary>
+        public static Action<Form> Fill(string serial, string comment)
+        {
+            return dialog =>
+            {
+                dialog.Controls.Find("textBoxSerial", false)[0].Text = serial;
+                dialog.Controls.Find("textBoxComment", false)[0].Text = comment;
+                ((Button)dialog.Controls.Find("buttonOK", false)[0]).PerformClick();
+            };
+        }
+
+        /// <summary>An answer for a save dialog: types the path and presses Save.</summary>
+        public static Action<Form> SaveAs(string path)
+        {
+            return dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+            };
+        }
+
+        /// <summary>The text of a PDF file, by pdftotext.</summary>
+        public static string PdfText(string path)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("pdftotext", "\"" + path + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process process = Process.Start(start))
+                return process.StandardOutput.ReadToEnd();
+        }
+
+        /// <summary>What was handed to xdg-open, once it has been.</summary>
+        public string WaitForOpened()
+        {
+            for (int i = 0; i < 100 && !File.Exists(Opened); i++)
+                Wait(50);
+            return File.ReadAllText(Opened).Trim();
+        }
+
         private string Cable(string port)
         {
             string end = Path.Combine(Path.GetTempPath(), "end-" + Path.GetFileName(port));
