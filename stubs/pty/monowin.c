@@ -67,34 +67,49 @@ int poll(struct pollfd *fds, nfds_t nfds, int timeout)
     return real_poll(fds, nfds, timeout);
 }
 
-/* 1 for an address, 2 for a document, when the mono runtime itself asks; else 0. */
-static int to_open(const char *path, void *caller)
+/* Whether the mono runtime itself makes the call. */
+static int from_runtime(void *caller)
+{
+    static void *runtime_base;
+    Dl_info info;
+
+    if (!runtime_base) {
+        void *mono_main = dlsym(RTLD_DEFAULT, "mono_main");
+        if (!mono_main || !dladdr(mono_main, &info))
+            return 0;
+        runtime_base = info.dli_fbase;
+    }
+    return dladdr(caller, &info) && info.dli_fbase == runtime_base;
+}
+
+static int is_address(const char *path, void *caller)
+{
+    return strstr(path, "://") && from_runtime(caller);
+}
+
+static int is_document(const char *path, void *caller)
 {
     REAL(int, stat, (const char *, struct stat *));
-    Dl_info from, runtime;
-    void *mono_main = dlsym(RTLD_DEFAULT, "mono_main");
     struct stat st;
 
-    if (!mono_main || !dladdr(caller, &from) || !dladdr(mono_main, &runtime) || from.dli_fbase != runtime.dli_fbase)
-        return 0;
-    if (strstr(path, "://"))
-        return 1;
-    return real_stat(path, &st) == 0 && S_ISREG(st.st_mode) && !(st.st_mode & 0111) ? 2 : 0;
+    return from_runtime(caller) && real_stat(path, &st) == 0 && S_ISREG(st.st_mode) && !(st.st_mode & 0111);
 }
 
 int access(const char *path, int mode)
 {
     REAL(int, access, (const char *, int));
-    int kind = to_open(path, __builtin_return_address(0));
+    void *caller = __builtin_return_address(0);
 
-    return kind == 1 || (kind == 2 && mode == X_OK) ? 0 : real_access(path, mode);
+    if (is_address(path, caller) || (mode == X_OK && is_document(path, caller)))
+        return 0;
+    return real_access(path, mode);
 }
 
 int stat(const char *path, struct stat *st)
 {
     REAL(int, stat, (const char *, struct stat *));
 
-    if (to_open(path, __builtin_return_address(0)) != 1)
+    if (!is_address(path, __builtin_return_address(0)))
         return real_stat(path, st);
     real_stat("/dev/null", st);
     st->st_mode = S_IFREG | 0755;
@@ -111,7 +126,7 @@ int open(const char *path, int flags, ...)
     va_start(ap, flags);
     mode = va_arg(ap, mode_t);
     va_end(ap);
-    return real_open(to_open(path, __builtin_return_address(0)) == 1 ? "/dev/null" : path, flags, mode);
+    return real_open(is_address(path, __builtin_return_address(0)) ? "/dev/null" : path, flags, mode);
 }
 
 int execve(const char *path, char *const argv[], char *const envp[])
@@ -119,9 +134,10 @@ int execve(const char *path, char *const argv[], char *const envp[])
     REAL(int, execve, (const char *, char *const[], char *const[]));
     char *open_with[] = { "xdg-open", (char *)path, NULL };
     const char *scheme = strstr(path, "://");
+    void *caller = __builtin_return_address(0);
 
     real_execve(path, argv, envp);
-    if (!to_open(path, __builtin_return_address(0)))
+    if (!is_address(path, caller) && !is_document(path, caller))
         return -1;
     /* An address was looked for in a folder: it starts at its scheme. */
     if (scheme) {

@@ -9,6 +9,9 @@ namespace SimpleSerial.Tests
     /// <summary>The jobs against the device: scan, connect, auto detect, unlock, download, upload, options, error log, closing.</summary>
     public class DeviceJobTests
     {
+        /// <summary>The pages shown once connected, with every option off.</summary>
+        private static readonly string[] DevicePages = { "tabPage7", "tabPage1", "tabPage2", "tabPage6", "tabPage3" };
+
         [Fact]
         public void ScanListsTheDeviceByNameAndDropsASilentPort()
         {
@@ -29,7 +32,7 @@ namespace SimpleSerial.Tests
             {
                 rig.Connect();
                 Assert.Equal(Color.SpringGreen, rig.Get<GroupBox>("gbConfig").BackColor);
-                Assert.Equal(new[] { "tabPage7", "tabPage1", "tabPage2", "tabPage6", "tabPage3" }, rig.Pages());
+                Assert.Equal(DevicePages, rig.Pages());
                 Assert.Equal("100123", rig.Text("seriennr"));
                 Assert.Equal("2.1.3", rig.Text("swversion"));
                 Assert.Equal("20", rig.Text("tb_ph_intervall"));
@@ -103,7 +106,7 @@ namespace SimpleSerial.Tests
                 Assert.Equal("", rig.Text("seriennr"));
                 Assert.True(rig.Get<Button>("ComConnect").Visible);
                 rig.Connect();
-                Assert.Equal(new[] { "tabPage7", "tabPage1", "tabPage2", "tabPage6", "tabPage3" }, rig.Pages());
+                Assert.Equal(DevicePages, rig.Pages());
             }
         }
 
@@ -156,7 +159,7 @@ namespace SimpleSerial.Tests
                 rig.Device.EnableOption("graphoption");
                 rig.Click("b_download");
                 rig.Click("b_download");
-                Assert.Equal(new[] { "tabPage7", "tabPage1", "tabPage2", "tabPage6", "tabPage3", "tabPage9" }, rig.Pages());
+                Assert.Equal(DevicePages.Concat(new[] { "tabPage9" }), rig.Pages());
                 Assert.Equal("Option activated.", rig.Text("GraphLicenceKeyInfoTxt"));
             }
         }
