@@ -70,9 +70,9 @@ namespace SimpleSerial
         }
 
         /// <summary>
-        /// Returns true only if every part of inVersion is less than or equal to the matching part
-        /// on the device. Each part is compared independently: against device 2.0.5, "1.3.0" is
-        /// rejected because 3 &gt; 0.
+        /// Returns true only if inVersion is not newer than the device's version. A lower part
+        /// decides before the parts after it: against device 2.0.5, "1.3.0" is accepted because
+        /// 1 &lt; 2.
         /// </summary>
         private bool VerifySWVersionCompatibility(string inVersion)
         {
@@ -100,9 +100,9 @@ namespace SimpleSerial
 
             if (majorVersion <= SWversion)
             {
-                if (subVersion_A <= SWversionSubVersion_A)
+                if (majorVersion < SWversion || subVersion_A <= SWversionSubVersion_A)
                 {
-                    if (subVersion_B <= SWversionSubVersion_B)
+                    if (majorVersion < SWversion || subVersion_A < SWversionSubVersion_A || subVersion_B <= SWversionSubVersion_B)
                     {
                         return true;
                     }
@@ -768,7 +768,8 @@ namespace SimpleSerial
 
         /// <summary>
         /// The command is written once per outer pass, and up to 16 reads are then made waiting for
-        /// the reply. Any error text ends the wait at once instead of retrying.
+        /// the reply. A read timeout keeps waiting; any error text from the device ends the wait at
+        /// once instead of retrying.
         /// </summary>
         public string SendCmdProgressBarFLP(string cmd)
         {
@@ -785,10 +786,10 @@ namespace SimpleSerial
                 temp = serialPort1.ReadExisting();
                 readCount = 0;
                 serialPort1.Write(cmd + "\r");
+                // read echo of command, should be removed from serial buffer
+                temp = Read();
                 while (readCount++ <= 15)
                 {
-                    // read echo of command, should be removed from serial buffer
-                    temp = Read();
                     // read result line, its saved on positon 1 of "strings" vector
                     temp = Read();
 
@@ -805,7 +806,7 @@ namespace SimpleSerial
                         }
                         //Dont wait too long. 
                     }
-                    else
+                    else if (temp != "error")
                     {
                         return "error";
                     }
@@ -815,6 +816,9 @@ namespace SimpleSerial
             // communication error
             return "error";
         }
+
+        // Counts the read-backs that did not match, over all parameter updates.
+        int uartError = 0;
 
         /// <summary>
         /// Writes a parameter with "ps", then reads it back with "pg". The cached table is updated
@@ -827,7 +831,6 @@ namespace SimpleSerial
             int repeatCount = 0;
 
             string[] strings;
-            int uartError = 0;
             // klappt der zugriff auf den kompletten block?
             try
             {
@@ -909,14 +912,14 @@ namespace SimpleSerial
                     return true;
                 }
 
-                // uartError is local and starts at 0, so this check never fires; a mismatched
-                // read-back still returns true without updating the cache.
+                // A mismatched read-back returns false without updating the cache; from the sixth
+                // one on, the user is told.
                 if (uartError++ >= 5)
                 {
                     MessageBox.Show("Communication error RX!", "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
-                return true;
+                return false;
             }
             catch (IndexOutOfRangeException)
             {
@@ -1107,7 +1110,7 @@ namespace SimpleSerial
             {
                 negativNumber = 1;
                 buffer = RemoveSubString(buffer, "-");
-                if (decpoint != 0)
+                if (decpoint > 1)
                 {
                     if (buffer.Length == 2)
                     {
@@ -1120,8 +1123,8 @@ namespace SimpleSerial
                         buffer = "00" + fill;
                     }
                 }
-                // Length is taken again after the sign is removed and the digits padded, so "-4"
-                // is treated as the three digits "004" and becomes "-0,04".
+                // Length is taken again after the sign is removed and, for two or more decimals, the
+                // digits padded, so "-4" is treated as the three digits "004" and becomes "-0,04".
                 length = buffer.Length;
             }
 

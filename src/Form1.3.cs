@@ -159,6 +159,7 @@ namespace SimpleSerial
                     System.Windows.Forms.MessageBox.Show("Please calibrate your sensor.", "INFO", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 meas_start_ORP = true;
+                meas_start_ph = false;
             }
             else
             {
@@ -186,9 +187,7 @@ namespace SimpleSerial
         {
             Graph1ValueMin = Int32.Parse(YAxisMin1.Text);
             Graph1ValueMax = Int32.Parse(YAxisMax1.Text);
-            // Both limits are capped at 1500. If min >= max after capping, only the text box is
-            // changed to max - 1. Graph1ValueMin keeps its value until ConfigureMeasCharts parses
-            // the text again.
+            // Both limits are capped at 1500. If min >= max after capping, min is set to max - 1.
             if (Graph1ValueMax > 1500)
             {
                 Graph1ValueMax = 1500;
@@ -202,7 +201,8 @@ namespace SimpleSerial
 
             if (Graph1ValueMin >= Graph1ValueMax)
             {
-                YAxisMin1.Text = (Graph1ValueMax - 1).ToString();
+                Graph1ValueMin = Graph1ValueMax - 1;
+                YAxisMin1.Text = Graph1ValueMin.ToString();
             }
 
         }
@@ -216,10 +216,13 @@ namespace SimpleSerial
 
             Int32 size = 1;
 
-            size = Int32.Parse(measPoints.Text);
+            // Text that is not a number leaves the point count as it is.
+            if (!Int32.TryParse(measPoints.Text, out size))
+            {
+                return;
+            }
 
-            // The point count is clamped to 1..5000. Int32.Parse throws on text that is not a
-            // number before the clamp is reached.
+            // The point count is clamped to 1..5000.
             if (size > 5000)
             {
                 size = 5000;
@@ -379,6 +382,8 @@ namespace SimpleSerial
                 gfx.DrawString(unitData.sw_version, font, XBrushes.Black, x, 530);
                 gfx.DrawString(unitData.serial, font, XBrushes.Black, x, 550);
                 gfx.DrawString(unitData.mrp_wkd, font, XBrushes.Black, x, 570);
+                gfx.Dispose();
+                image.Dispose();
 
 
 
@@ -512,14 +517,15 @@ namespace SimpleSerial
                 gfx.DrawString(unitData.sw_version, font, XBrushes.Black, x, 540);
                 gfx.DrawString(unitData.serial, font, XBrushes.Black, x, 560);
                 gfx.DrawString(unitData.mrp_wkd, font, XBrushes.Black, x, 580);
+                gfx.Dispose();
+                image.Dispose();
 
 
 
 
                 MRPprotokoll.Save(filename);
                 Process.Start(filename);
-                // This disables the sensor-check report button, not the measurement report button.
-                CreateSensorReport.Enabled = false;
+                CreateMeasReport.Enabled = false;
             }
         }
 
@@ -707,6 +713,7 @@ namespace SimpleSerial
             Int32 NoiseHigh = 0;
             Int64 Rx = 0;
             CableAnalyzerStart.Text = "Test Running";
+            CableAnalyzerStart.Enabled = false;
             // Refresh repaints the button text now, before the first await.
             CableAnalyzerStart.Refresh();
             CAnalyzer_noiseLVLHighZ.Text = "0";
@@ -731,6 +738,7 @@ namespace SimpleSerial
             CAnalyzer_noiseLVLLowZ.Text = NoiseLow.ToString();
             CAnalyzer_impedance.Text = ConvertRxToSmallerNumberAndSetLable(Rx).ToString();
             CableAnalyzerStart.Text = "Start Test";
+            CableAnalyzerStart.Enabled = true;
             CableAnalyzerStart.Refresh();
             startTimerTask();
         }

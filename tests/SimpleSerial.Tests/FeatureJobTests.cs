@@ -55,6 +55,9 @@ namespace SimpleSerial.Tests
                 rig.Device.EnableOption("extzoption");
                 rig.Connect();
                 rig.Click("CableAnalyzerStart");
+                // A second test must not start while this one runs.
+                Assert.False(rig.Get<Button>("CableAnalyzerStart").Enabled);
+                rig.Click("CableAnalyzerStart");
                 for (int i = 0; i < 300 && rig.Text("CableAnalyzerStart") != "Start Test"; i++)
                     rig.Wait(100);
                 Assert.InRange(int.Parse(rig.Text("CAnalyzer_noiseLVLHighZ")), -1, 1);
@@ -64,6 +67,8 @@ namespace SimpleSerial.Tests
                 Assert.Equal("0", rig.Device["voltage"]);
                 Assert.Equal("on", rig.Device["ocheck"]);
                 Assert.True(rig.Get<Timer>("timer1").Enabled);
+                Assert.Equal(1, rig.Device.Count("ps ocheck off"));
+                Assert.True(rig.Get<Button>("CableAnalyzerStart").Enabled);
             }
         }
 

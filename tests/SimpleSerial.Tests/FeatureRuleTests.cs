@@ -90,7 +90,7 @@ namespace SimpleSerial.Tests
                 rig.Call("buttonSetGraph1_Click", null, EventArgs.Empty);
                 Assert.Equal(1500, rig.Get<int>("Graph1ValueMax"));
                 Assert.Equal("1500", rig.Text("YAxisMax1"));
-                Assert.Equal(1500, rig.Get<int>("Graph1ValueMin"));
+                Assert.Equal(1499, rig.Get<int>("Graph1ValueMin"));
                 Assert.Equal("1499", rig.Text("YAxisMin1"));
             }
         }

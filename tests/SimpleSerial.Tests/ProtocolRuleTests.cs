@@ -1,3 +1,7 @@
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace SimpleSerial.Tests
@@ -24,27 +28,56 @@ namespace SimpleSerial.Tests
         }
 
         [Fact]
-        public void ParameterUpdateWithADifferentReadBackKeepsTheCachedValue()
+        public void SlowReplyIsWaitedForAndADeviceErrorIsNot()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Connect();
+                string end = Path.Combine(Path.GetTempPath(), "end-" + Path.GetFileName(Rig.DevicePort));
+                // The echo comes at once, the reply only after more than two read timeouts.
+                rig.Device.Script = c =>
+                {
+                    if (c != "pg serial")
+                        return null;
+                    new Thread(() =>
+                    {
+                        Thread.Sleep(1200);
+                        using (FileStream device = new FileStream(end, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+                            device.Write(Encoding.ASCII.GetBytes("OK;pg serial;100123;END\r\n"), 0, 25);
+                    }).Start();
+                    return c + "\r\n";
+                };
+                rig.Get<ProgressBar>("progress_readbuffer").Value = 150;
+                Assert.Equal("OK;pg serial;100123;END", rig.Call("SendCmdProgressBarFLP", "pg serial"));
+
+                Assert.Equal("error", rig.Call("SendCmdProgressBarFLP", "pg nothing"));
+                Assert.Equal(1, rig.Device.Count("pg nothing"));
+            }
+        }
+
+        [Fact]
+        public void ParameterUpdateWithADifferentReadBackFailsAndKeepsTheCachedValue()
         {
             using (Rig rig = new Rig())
             {
                 rig.Connect();
                 rig.Device.Script = c => c == "pg phinterval" ? c + "\r\nOK;pg phinterval;21;END\r\n" : null;
-                Assert.Equal(true, rig.Call("SendParameterUpdate", "phinterval", "50"));
+                Assert.Equal(false, rig.Call("SendParameterUpdate", "phinterval", "50"));
                 Assert.Equal("50", rig.Device["phinterval"]);
                 Assert.Equal("20", rig.Unit("tb_ph_intervall"));
             }
         }
 
         [Fact]
-        public void VersionIsCompatibleOnlyWhenNoPartIsAboveTheDevice()
+        public void VersionIsCompatibleUpToTheDevicesOwn()
         {
             using (Rig rig = new Rig())
             {
                 rig.Connect();
                 Assert.Equal(true, rig.Call("VerifySWVersionCompatibility", "2.1.3"));
                 Assert.Equal(true, rig.Call("VerifySWVersionCompatibility", "1.0.3"));
-                Assert.Equal(false, rig.Call("VerifySWVersionCompatibility", "1.3.0"));
+                Assert.Equal(true, rig.Call("VerifySWVersionCompatibility", "1.3.0"));
+                Assert.Equal(true, rig.Call("VerifySWVersionCompatibility", "2.0.9"));
                 Assert.Equal(false, rig.Call("VerifySWVersionCompatibility", "2.1.4"));
                 Assert.Equal(false, rig.Call("VerifySWVersionCompatibility", "3.0.0"));
                 Assert.Equal(false, rig.Call("VerifySWVersionCompatibility", "2.1"));
