@@ -917,7 +917,6 @@ namespace SimpleSerial
                 if (uartError++ >= 5)
                 {
                     MessageBox.Show("Communication error RX!", "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    return false;
                 }
                 return false;
             }
