@@ -33,7 +33,6 @@ namespace SimpleSerial.Tests
             using (Rig rig = new Rig())
             {
                 rig.Connect();
-                string end = Path.Combine(Path.GetTempPath(), "end-" + Path.GetFileName(Rig.DevicePort));
                 // The echo comes at once, the reply only after more than two read timeouts.
                 rig.Device.Script = c =>
                 {
@@ -42,8 +41,9 @@ namespace SimpleSerial.Tests
                     new Thread(() =>
                     {
                         Thread.Sleep(1200);
-                        using (FileStream device = new FileStream(end, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
-                            device.Write(Encoding.ASCII.GetBytes("OK;pg serial;100123;END\r\n"), 0, 25);
+                        byte[] reply = Encoding.ASCII.GetBytes("OK;pg serial;100123;END\r\n");
+                        using (FileStream device = new FileStream(rig.DeviceEnd, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+                            device.Write(reply, 0, reply.Length);
                     }).Start();
                     return c + "\r\n";
                 };

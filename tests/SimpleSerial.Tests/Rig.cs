@@ -23,6 +23,8 @@ namespace SimpleSerial.Tests
 
         public readonly TestDevice Device = new TestDevice();
         public readonly Form1 Form;
+        /// <summary>The device's end of its cable.</summary>
+        public readonly string DeviceEnd;
         /// <summary>The answers for the next dialogs: a DialogResult, or an Action on the dialog.</summary>
         public readonly Queue<object> Answers = new Queue<object>();
         /// <summary>The texts of the dialogs answered so far.</summary>
@@ -46,8 +48,8 @@ namespace SimpleSerial.Tests
             File.Delete(Opened);
             if (device)
             {
-                string end = Cable(DevicePort);
-                new Thread(() => { try { Device.Run(end); } catch (IOException) { } }) { IsBackground = true }.Start();
+                DeviceEnd = Cable(DevicePort);
+                new Thread(() => { try { Device.Run(DeviceEnd); } catch (IOException) { } }) { IsBackground = true }.Start();
             }
             Cable(SilentPort);
             Form = new Form1();
