@@ -274,18 +274,18 @@ namespace SimpleSerial
             }
             SaveFileDialog sfd = new SaveFileDialog();
             StringBuilder sb = new StringBuilder();
-            string exportToCSVDateFormat = "";
+            string fileNameDate = "";
 
             // The suggested file name has the form dd-MM-yyyy-HH-mm-ss plus the AM/PM designator.
             // An empty designator adds nothing.
-            exportToCSVDateFormat = DateTime.Today.ToString("dd-MM-yyyy-") + string.Format("{0:HH-mm-sstt}", DateTime.Now);
+            fileNameDate = DateTime.Today.ToString("dd-MM-yyyy-") + string.Format("{0:HH-mm-sstt}", DateTime.Now);
 
             sfd.Filter = "pdf files (*.pdf)|*.pdf";
             sfd.DefaultExt = "pdf";
             sfd.FilterIndex = 1;
             sfd.RestoreDirectory = true;
             sfd.AddExtension = true;
-            sfd.FileName = unitData.sensorSerial + "_" + unitData.sensorType + "_" + exportToCSVDateFormat + ".pdf";
+            sfd.FileName = unitData.sensorSerial + "_" + unitData.sensorType + "_" + fileNameDate + ".pdf";
 
 
             if (sfd.ShowDialog() == DialogResult.OK)
@@ -420,16 +420,16 @@ namespace SimpleSerial
             }
             SaveFileDialog sfd = new SaveFileDialog();
             StringBuilder sb = new StringBuilder();
-            string exportToCSVDateFormat = "";
+            string fileNameDate = "";
 
-            exportToCSVDateFormat = DateTime.Today.ToString("dd-MM-yyyy-") + string.Format("{0:HH-mm-sstt}", DateTime.Now);
+            fileNameDate = DateTime.Today.ToString("dd-MM-yyyy-") + string.Format("{0:HH-mm-sstt}", DateTime.Now);
 
             sfd.Filter = "pdf files (*.pdf)|*.pdf";
             sfd.DefaultExt = "pdf";
             sfd.FilterIndex = 1;
             sfd.RestoreDirectory = true;
             sfd.AddExtension = true;
-            sfd.FileName = "Meas_" + unitData.sensorType + "_" + exportToCSVDateFormat + ".pdf";
+            sfd.FileName = "Meas_" + unitData.sensorType + "_" + fileNameDate + ".pdf";
 
 
             if (sfd.ShowDialog() == DialogResult.OK)

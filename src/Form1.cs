@@ -786,11 +786,11 @@ namespace SimpleSerial
         private void CheckIfSerialComCanBeOpened(string item)
         {
             int state = 0;
-            string versionBuffer = "";
+            string deviceName = "";
             int index = 0;
 
             Console.WriteLine("open " + item);
-            //using asynchron (task) to call "SerilaComPour.open()". 
+            //using asynchron (task) to call "SerialPort.Open()". 
             Task.Run(() =>
             {
                 state = OpenSerialCommunication();
@@ -809,19 +809,19 @@ namespace SimpleSerial
 
             if (serialPort1.IsOpen)
             {   // SerialComPort is open succesfully
-                versionBuffer = GetDeviceID();
+                deviceName = GetDeviceID();
                 // The entry is removed before its slot is reused. A port that opened but gave no
                 // ID therefore disappears from the list as well.
                 index = cbPort.Items.IndexOf(serialPort1.PortName.ToString());
                 cbPort.Items.RemoveAt(index);
-                if (!versionBuffer.Contains("false"))
+                if (!deviceName.Contains("false"))
                 {
                     try
                     {
                         // Reinserting at the old index keeps the original port order. The entry
                         // becomes "COMx- name", and ComConnect_Click strips the part after "-"
                         // with RemoveTailString before opening.
-                        cbPort.Items.Insert(index, serialPort1.PortName.ToString() + "- " + versionBuffer);
+                        cbPort.Items.Insert(index, serialPort1.PortName.ToString() + "- " + deviceName);
                     }
                     catch { }
                 }
@@ -943,8 +943,8 @@ namespace SimpleSerial
                 {
                     // The port is closed on its own thread, so the UI thread is not held while it
                     // shuts down.
-                    Thread Close1 = new Thread(new ThreadStart(CloseSerialOnExit));
-                    Close1.Start();
+                    Thread CloseThread = new Thread(new ThreadStart(CloseSerialOnExit));
+                    CloseThread.Start();
                 }
                 catch (Exception) { };
             }
