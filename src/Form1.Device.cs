@@ -206,7 +206,7 @@ namespace SimpleSerial
                     {
                     }
                 }
-                this.label2.Text = "checking Port: " + serialPort1.PortName.ToString();
+                this.label2.Text = "checking Port: " + serialPort1.PortName;
                 this.label2.Refresh();
 
                 if (serialPort1.IsOpen)
@@ -260,7 +260,7 @@ namespace SimpleSerial
             b_scan.Enabled = false;
             ComConnect.Visible = false;
             cbPort.Visible = false;
-            this.label2.Text = "Port locked to: " + serialPort1.PortName.ToString();
+            this.label2.Text = "Port locked to: " + serialPort1.PortName;
             this.label2.Refresh();
             unlock_com_port.Visible = true;
             UnitConnected = true;
@@ -1216,8 +1216,7 @@ namespace SimpleSerial
 
             if (negativNumber == 1)
             {
-                buffer = "-" + fill;
-                fill = buffer;
+                fill = "-" + fill;
             }
             return fill;
         }

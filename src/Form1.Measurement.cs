@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.IO.Ports;
-using System.Text;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
@@ -258,7 +257,6 @@ namespace SimpleSerial
             DateTime date = DateTime.Now;
             String Formated_value;
             string filename = "MRPSensorCheck.pdf";
-            string FormatedDate;
 
 
             MRPsim.SensorSerialForm serialForm = new MRPsim.SensorSerialForm();
@@ -273,7 +271,6 @@ namespace SimpleSerial
                 return;
             }
             SaveFileDialog sfd = new SaveFileDialog();
-            StringBuilder sb = new StringBuilder();
             string fileNameDate = "";
 
             // The suggested file name has the form dd-MM-yyyy-HH-mm-ss plus the AM/PM designator.
@@ -345,8 +342,7 @@ namespace SimpleSerial
                 if (date.Month < 10) Formated_value += "0";
                 Formated_value += date.Month.ToString(); Formated_value += "."; Formated_value += "20"; if (date.Year - 2000 < 10) Formated_value += "0";
                 Formated_value += (date.Year - 2000).ToString();
-                FormatedDate = Formated_value;
-                unitData.meas_date = FormatedDate;
+                unitData.meas_date = Formated_value;
 
 
                 // This builds HH:mm:ss in 24-hour time, for example 09:07:03.
@@ -405,7 +401,6 @@ namespace SimpleSerial
             DateTime date = DateTime.Now;
             String Formated_value;
             string filename = "MRPMeasurementReport.pdf";
-            string FormatedDate;
 
             MRPsim.SensorSerialForm serialForm = new MRPsim.SensorSerialForm();
             if (serialForm.ShowDialog() == DialogResult.OK)
@@ -419,7 +414,6 @@ namespace SimpleSerial
                 return;
             }
             SaveFileDialog sfd = new SaveFileDialog();
-            StringBuilder sb = new StringBuilder();
             string fileNameDate = "";
 
             fileNameDate = DateTime.Today.ToString("dd-MM-yyyy-") + string.Format("{0:HH-mm-sstt}", DateTime.Now);
@@ -485,8 +479,7 @@ namespace SimpleSerial
                 if (date.Month < 10) Formated_value += "0";
                 Formated_value += date.Month.ToString(); Formated_value += "."; Formated_value += "20"; if (date.Year - 2000 < 10) Formated_value += "0";
                 Formated_value += (date.Year - 2000).ToString();
-                FormatedDate = Formated_value;
-                unitData.meas_date = FormatedDate;
+                unitData.meas_date = Formated_value;
 
 
                 if (date.Hour < 10) Formated_value = "0";

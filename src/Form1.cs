@@ -686,7 +686,6 @@ namespace SimpleSerial
 
             DisplayActiveDeviceMode(Mode_NONE);
 
-            DeviceStillAlive = true;
             DeviceStillAlive = false;
             DeviceStillAliveCounter = 0;
             StopTimerTask = false;
@@ -802,7 +801,7 @@ namespace SimpleSerial
             // offers ports that could actually be opened.
             if (state == 0)
             {
-                index = cbPort.Items.IndexOf(serialPort1.PortName.ToString());
+                index = cbPort.Items.IndexOf(serialPort1.PortName);
                 cbPort.Items.RemoveAt(index);
                 return;
             }
@@ -812,7 +811,7 @@ namespace SimpleSerial
                 deviceName = GetDeviceID();
                 // The entry is removed before its slot is reused. A port that opened but gave no
                 // ID therefore disappears from the list as well.
-                index = cbPort.Items.IndexOf(serialPort1.PortName.ToString());
+                index = cbPort.Items.IndexOf(serialPort1.PortName);
                 cbPort.Items.RemoveAt(index);
                 if (!deviceName.Contains("false"))
                 {
@@ -821,7 +820,7 @@ namespace SimpleSerial
                         // Reinserting at the old index keeps the original port order. The entry
                         // becomes "COMx- name", and ComConnect_Click strips the part after "-"
                         // with RemoveTailString before opening.
-                        cbPort.Items.Insert(index, serialPort1.PortName.ToString() + "- " + deviceName);
+                        cbPort.Items.Insert(index, serialPort1.PortName + "- " + deviceName);
                     }
                     catch { }
                 }
