@@ -1075,12 +1075,11 @@ namespace SimpleSerial
 
         private void AddDecpointsToTable()
         {
-            int decpoint = 1;
-            unitData.tb_ph_intervall = AddDecPoint(unitData.tb_ph_intervall, decpoint);
-            unitData.tb_ph_stepintervall = AddDecPoint(unitData.tb_ph_stepintervall, decpoint);
-            unitData.tb_orp_intervall = AddDecPoint(unitData.tb_orp_intervall, decpoint);
-            unitData.tb_orp_stepintervall = AddDecPoint(unitData.tb_orp_stepintervall, decpoint);
-            unitData.phTemp = AddDecPoint(unitData.phTemp, 1);
+            unitData.tb_ph_intervall = AddDecPoint(unitData.tb_ph_intervall, format_0_0);
+            unitData.tb_ph_stepintervall = AddDecPoint(unitData.tb_ph_stepintervall, format_0_0);
+            unitData.tb_orp_intervall = AddDecPoint(unitData.tb_orp_intervall, format_0_0);
+            unitData.tb_orp_stepintervall = AddDecPoint(unitData.tb_orp_stepintervall, format_0_0);
+            unitData.phTemp = AddDecPoint(unitData.phTemp, format_0_0);
         }
 
         private void RemoveDecpointsFromTable()
@@ -1268,7 +1267,7 @@ namespace SimpleSerial
 
             if (source.Contains(","))
             {
-                if (format == 0)
+                if (format == format_0)
                 {
                     return RemoveNachkommastellen(source);
                 }
@@ -1279,18 +1278,18 @@ namespace SimpleSerial
             }
             else if (source.Contains("."))
             {
-                if (format == 0)
+                if (format == format_0)
                 {
                     return RemoveNachkommastellen(source);
                 }
                 source = source + "0000";
                 currentFormat = source.Substring(source.IndexOf(".") + 1).Length;
             }
-            else if (format == 2)
+            else if (format == format_0_00)
             {
                 return source + ",00";
             }
-            else if (format == 1)
+            else if (format == format_0_0)
             {
                 return source + ",0";
 
